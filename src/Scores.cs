@@ -2,7 +2,6 @@ using G_Judge;
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using static Android.Content.ClipData;
 #nullable disable
 namespace G_Judge
 {
@@ -130,9 +129,9 @@ namespace G_Judge
             // not yet assigned
             if (Tariffs[CnIndex] < 0) return CnIndex;
             if (Tariffs[ExIndex] < 0) return ExIndex;
-            for (int i = 1; i < 6; i++)
+            for (int i = 0; i < maxSkills; i++)
             {
-                if (Tariffs[i] < 0) return i - 1;
+                if (Tariffs[i] < 0) return i;
             }
 
             // Once everything is entered, entry goes back to the content mark.

@@ -9,6 +9,12 @@ namespace G_Judge;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class SettingsPage : ContentPage
 {
+	// The named views, declared as generated XAML code would declare them.
+	private Label lPanel, lJudge, lPass, lDBServer, lDBName, lIPAddr, lDBUser, lFontScale, fFontScale;
+	private Button P1, P2, P3, P4, P5, P6, P7, P8, J1, J2, J3, J4, J5, J6, R1, R2, R3, R4, RA;
+	private Button bDecSize, bIncSize, btnSaveSettings, btnResetSettings;
+	private Entry eDBServer, eDBName, eIPAddr, eDBUser;
+
 	/// <summary>
 	/// Builds the page in code: a 12-row by 15-column grid with 20-unit margin columns and 10-unit
 	/// margin rows. Named views are registered in the page's name scope so lookups by name still
