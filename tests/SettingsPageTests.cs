@@ -30,6 +30,7 @@ public class SettingsPageTests
 
 	public SettingsPageTests()
 	{
+		Output.GetStringBuilder().Clear();
 		Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
 		WeakReferenceMessenger.Default.Register<SendItemMessage>(sent, (list, message) => sent.Add(message.Value));
 		Sql("DELETE FROM panels; DELETE FROM competition; INSERT INTO competition VALUES " +
@@ -63,6 +64,8 @@ public class SettingsPageTests
 	private bool Lit(string name) => ((SolidColorBrush)View<Button>(name).Background).Color == app.settings.ScoreFGColor;
 	private string LitButtons() =>
 		string.Join(" ", "P1 P2 P3 P4 P5 P6 P7 P8 J1 J2 J3 J4 J5 J6 RA R1 R2 R3 R4".Split(' ').Where(Lit));
+
+	private static bool Reconnected() => Output.ToString().Contains("Reconnected to competition database");
 
 	private static async Task Until(Func<bool> done)
 	{
@@ -132,7 +135,8 @@ public class SettingsPageTests
 		Tap("bIncSize");
 		Tap("btnSaveSettings");
 		Assert.Contains("The new settings have been saved", Output.ToString());
-		await Until(() => app.data.scores.ScoreStatus == "Connected");
+		await Until(Reconnected);
+		Assert.Equal("Connected", app.data.scores.ScoreStatus);
 
 		Start();
 		Assert.Equal(Database, View<Entry>("eDBName").Text);
@@ -162,7 +166,7 @@ public class SettingsPageTests
 	{
 		Store(Server, Database);
 		Start().ReconnectComp(false);
-		await Until(() => Output.ToString().Contains("Reconnected to competition database"));
+		await Until(Reconnected);
 		var scores = app.data.scores;
 		Assert.Equal(("Regional Cup", "City Hall", "2026-12-12"), (scores.Competition, scores.Venue, scores.TheDate));
 		Assert.Equal((true, false, true, false, 7), (scores.HasConcurrent, scores.HasNumSkills, scores.HasLabels, scores.DMTFrom7, scores.DMTOneSkill));
@@ -203,7 +207,7 @@ public class SettingsPageTests
 		Store(Server, Database);
 		Sql("INSERT INTO panels VALUES (3, 2, '10.1.2.3', NOW(), 1)");
 		Start().ReconnectComp(false);
-		await Until(() => Lit("R1"));
+		await Until(Reconnected);
 		Assert.Equal("P3 J2 R1", LitButtons());
 		var stored = new Settings();
 		stored.LoadSettings();
