@@ -103,7 +103,7 @@ namespace G_Judge
             // For example, content 5 gives +0.5, six skill deductions of 3 give -1.8 and execution
             // 4 gives -0.4, for a total of 8.3.
             totals[0] = (AnyScoresEntered() ? 10.0 : 0.0) +
-                (Tariffs[CnIndex] / 10.0) -
+                (Tariffs[CnIndex] < 0 ? 0.0 : Tariffs[CnIndex] / 10.0) -
                 (Tariffs[0] < 0 ? 0.0 : Tariffs[0] / 10.0);
             // The loop runs through ExIndex, so the execution deduction is taken off last. Slots 6
             // to 9 stay at -1 and carry the total forward.
