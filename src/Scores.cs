@@ -1,7 +1,4 @@
-using G_Judge;
 using System;
-using System.Linq;
-using System.Runtime.CompilerServices;
 #nullable disable
 namespace G_Judge
 {
