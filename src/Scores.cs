@@ -44,8 +44,8 @@ namespace G_Judge
         public void ClearScores()
         {
             StartValues = [5,
-            ExIndex, // 10
-            ExIndex, // 10
+            10,
+            10,
             5, 3, 3,
             0, 0, 0, 0, 0, 0, // Zero the rest
             0]; // Total
