@@ -113,7 +113,7 @@ namespace G_Judge
             // The total can never go below zero, and the last slot (TotalIndex) holds the same
             // value.
             totals[CnIndex] = Math.Max(0, totals[ExIndex]);
-            totals[CnIndex + 1] = totals[CnIndex];
+            totals[TotalIndex] = totals[CnIndex];
             // A new array is assigned instead of editing the old one in place, so the generated
             // setter sees a different reference and raises PropertyChanged.
             Totals = totals;
