@@ -133,7 +133,6 @@ namespace G_Judge
 
             // Once everything is entered, entry goes back to the content mark.
             return CnIndex;
-            // Everything is done. Next time we'll go back to the first
 
         }
 
