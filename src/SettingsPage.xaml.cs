@@ -286,7 +286,7 @@ public partial class SettingsPage : ContentPage
 		// listeners are told the settings changed instead of attempting a connection.
 		if (settings.DBServer == "" || settings.DBName == "")  // no computer settings
 		{ // no db configured
-			(Application.Current as App).data.ResetCompetition();
+			data.ResetCompetition();
 
             WeakReferenceMessenger.Default.Send(new SendItemMessage("Settings Changed"));
 			return;
@@ -310,7 +310,7 @@ public partial class SettingsPage : ContentPage
 						await Application.Current.MainPage.DisplayAlert(data.LastFriendlyError, string.IsNullOrEmpty(data.LastSQLError) ? data.LastInfoMessage : data.LastSQLError, "OK");
 					});
 				} // if
-				(Application.Current as App).data.ResetCompetition();
+				data.ResetCompetition();
 				WeakReferenceMessenger.Default.Send(new SendItemMessage("Settings Changed"));
 				return;
 			}
